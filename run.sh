@@ -1,0 +1,69 @@
+#!/usr/bin/env bash
+# bash run.sh start: installs what is missing, builds, loads the schema and starts PostgreSQL,
+#                    fastcgi-mono-server4 and nginx on 127.0.0.1:8080.
+# bash run.sh test:  the same, then runs the tests and stops what it started.
+# bash run.sh stop:  stops the FastCGI server and nginx.
+set -e
+cd "$(dirname "$0")"
+root=$PWD
+mkdir -p .run
+
+install() {
+    local missing=""
+    for p in mono-complete mono-fastcgi-server4 nginx-light postgresql; do
+        dpkg -s $p >/dev/null 2>&1 || missing="$missing $p"
+    done
+    if [ -n "$missing" ]; then
+        apt-get update
+        DEBIAN_FRONTEND=noninteractive apt-get install -y $missing
+    fi
+}
+
+database() {
+    if ! pg_lsclusters -h | grep -q online; then
+        service postgresql start
+        touch .run/started-postgresql
+    fi
+    su postgres -c "psql -tAc \"SELECT 1 FROM pg_roles WHERE rolname = 'dalmelix'\"" | grep -q 1 ||
+        su postgres -c "psql -c \"CREATE ROLE dalmelix LOGIN PASSWORD 'dalmelix'\""
+    su postgres -c "psql -tAc \"SELECT 1 FROM pg_database WHERE datname = 'dalmelix'\"" | grep -q 1 ||
+        su postgres -c "createdb -O dalmelix dalmelix"
+    PGPASSWORD=dalmelix psql -q -h 127.0.0.1 -U dalmelix -d dalmelix -v ON_ERROR_STOP=1 -f src/schema.sql
+}
+
+stop() {
+    [ -f .run/nginx.pid ] && nginx -p "$root" -c deploy/nginx.conf -s stop 2>/dev/null || true
+    [ -f .run/fastcgi.pid ] && kill "$(cat .run/fastcgi.pid)" 2>/dev/null || true
+    rm -f .run/fastcgi.pid
+}
+
+start() {
+    install
+    dotnet build src/Dalmelix.csproj
+    database
+    stop
+    nohup fastcgi-mono-server4 --applications=/:"$root/src" --socket=tcp:127.0.0.1:9000 \
+        > .run/fastcgi.log 2>&1 &
+    echo $! > .run/fastcgi.pid
+    nginx -p "$root" -c deploy/nginx.conf
+    for i in $(seq 1 120); do
+        curl -sf -o /dev/null http://127.0.0.1:8080/ && { echo "Service ready on http://127.0.0.1:8080/"; return; }
+        sleep 1
+    done
+    echo "Service did not answer; see .run/fastcgi.log" >&2
+    return 1
+}
+
+case "$1" in
+    start) start ;;
+    stop) stop ;;
+    test)
+        start
+        PGPASSWORD=dalmelix psql -q -h 127.0.0.1 -U dalmelix -d dalmelix -f tests/admins.sql
+        status=0
+        dotnet test tests/Dalmelix.Tests || status=$?
+        stop
+        if [ -f .run/started-postgresql ]; then service postgresql stop; rm .run/started-postgresql; fi
+        exit $status ;;
+    *) echo "usage: bash run.sh start|stop|test" >&2; exit 2 ;;
+esac

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="Dalmelix.MvcApplication" Language="C#" %>
