@@ -211,11 +211,11 @@ namespace Dalmelix.Controllers
             int shopId = Convert.ToInt32(Request["shopId"]);
             subcription sub = new subcription();
             shop curntShop;
-            sub = se.subcriptions.Where(x => x.sub_consumer_id.Equals(consumerId)).FirstOrDefault();
+            sub = se.subcriptions.Where(x => x.sub_consumer_id == consumerId).FirstOrDefault();
             if (sub != null)
             {
                 curntShop = new shop();
-                curntShop = se.shops.Where(x => x.Id.Equals(sub.shope_id)).FirstOrDefault();
+                curntShop = se.shops.Where(x => x.Id == sub.shope_id).FirstOrDefault();
                 if (curntShop != null)
                 {
                     var result = new

@@ -70,10 +70,9 @@ namespace Dalmelix.Controllers
 
             if (r != null)
            {
-                retailer r1 = new retailer();
-                r1.r_password = pwd;
-                r1.r_re_password = pwd;
-                se.retailers.AddOrUpdate(r1);
+                r.r_password = pwd;
+                r.r_re_password = pwd;
+                se.retailers.AddOrUpdate(r);
                 se.SaveChanges();
 
               var Result = new
@@ -430,6 +429,7 @@ namespace Dalmelix.Controllers
                 var retailersDetail = new MyRetailer();
                 for (int i = 0; i < wholeretailerlist.Count; i++)
                 {
+                    if (wholeretailerlist[i].Id != retId) continue;
                     retailersDetail.Id = wholeretailerlist[i].Id;
                     retailersDetail.name = wholeretailerlist[i].name;
                     retailersDetail.r_name = wholeretailerlist[i].r_name;

@@ -124,6 +124,7 @@ namespace Dalmelix.Controllers
 
             if (ppp != null && r != null && s != null  && shp != null)
             {
+                po.shop_id = shp.Id;
                 se.SaveChanges();
                 var Result = new
                 {
