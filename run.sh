@@ -32,9 +32,13 @@ database() {
 }
 
 stop() {
-    [ -f .run/nginx.pid ] && nginx -p "$root" -c deploy/nginx.conf -s stop 2>/dev/null || true
-    [ -f .run/fastcgi.pid ] && kill "$(cat .run/fastcgi.pid)" 2>/dev/null || true
-    rm -f .run/fastcgi.pid
+    for name in nginx fastcgi; do
+        [ -f .run/$name.pid ] || continue
+        pid=$(cat .run/$name.pid)
+        kill "$pid" 2>/dev/null || true
+        while kill -0 "$pid" 2>/dev/null; do sleep 0.2; done
+        rm -f .run/$name.pid
+    done
 }
 
 start() {
