@@ -19,16 +19,17 @@ install() {
     fi
 }
 
+psql_app() {
+    PGOPTIONS=--client-min-messages=warning PGPASSWORD=dalmelix psql -q -h 127.0.0.1 -U dalmelix -d dalmelix -v ON_ERROR_STOP=1 "$@"
+}
+
 database() {
-    if ! pg_lsclusters -h | grep -q online; then
-        service postgresql start
-        touch .run/started-postgresql
-    fi
+    pg_lsclusters -h | grep -q online || service postgresql start
     su postgres -c "psql -tAc \"SELECT 1 FROM pg_roles WHERE rolname = 'dalmelix'\"" | grep -q 1 ||
         su postgres -c "psql -c \"CREATE ROLE dalmelix LOGIN PASSWORD 'dalmelix'\""
     su postgres -c "psql -tAc \"SELECT 1 FROM pg_database WHERE datname = 'dalmelix'\"" | grep -q 1 ||
         su postgres -c "createdb -O dalmelix dalmelix"
-    PGPASSWORD=dalmelix psql -q -h 127.0.0.1 -U dalmelix -d dalmelix -v ON_ERROR_STOP=1 -f src/schema.sql
+    psql_app -f src/schema.sql
 }
 
 stop() {
@@ -62,12 +63,13 @@ case "$1" in
     start) start ;;
     stop) stop ;;
     test)
+        pg_lsclusters -h 2>/dev/null | grep -q online && had_postgresql=yes || had_postgresql=
         start
-        PGPASSWORD=dalmelix psql -q -h 127.0.0.1 -U dalmelix -d dalmelix -f tests/admins.sql
+        psql_app -f tests/admins.sql
         status=0
         dotnet test tests/Dalmelix.Tests || status=$?
         stop
-        if [ -f .run/started-postgresql ]; then service postgresql stop; rm .run/started-postgresql; fi
+        [ -n "$had_postgresql" ] || service postgresql stop
         exit $status ;;
     *) echo "usage: bash run.sh start|stop|test" >&2; exit 2 ;;
 esac
