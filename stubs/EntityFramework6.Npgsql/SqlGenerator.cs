@@ -25,21 +25,21 @@ namespace Npgsql
             if (tree is DbInsertCommandTree insert)
             {
                 var clauses = insert.SetClauses.Cast<DbSetClause>().ToList();
-                return "INSERT INTO " + Target(insert.Target)
+                return "INSERT INTO " + From(insert.Target)
                     + " (" + string.Join(", ", clauses.Select(c => Column(c.Property))) + ")"
                     + " VALUES (" + string.Join(", ", clauses.Select(c => Sql(c.Value))) + ")"
                     + Returning(insert.Returning);
             }
             if (tree is DbUpdateCommandTree update)
             {
-                return "UPDATE " + Target(update.Target)
+                return "UPDATE " + From(update.Target)
                     + " SET " + string.Join(", ", update.SetClauses.Cast<DbSetClause>().Select(c => Column(c.Property) + " = " + Sql(c.Value)))
                     + " WHERE " + Sql(update.Predicate)
                     + Returning(update.Returning);
             }
             if (tree is DbDeleteCommandTree delete)
             {
-                return "DELETE FROM " + Target(delete.Target) + " WHERE " + Sql(delete.Predicate);
+                return "DELETE FROM " + From(delete.Target) + " WHERE " + Sql(delete.Predicate);
             }
             throw new NotSupportedException(tree.CommandTreeKind.ToString());
         }
@@ -118,11 +118,6 @@ namespace Npgsql
         {
             var scan = input.Expression as DbScanExpression;
             return (scan != null ? Table(scan.Target) : "(" + Sql(input.Expression) + ")") + " AS " + Quote(input.VariableName);
-        }
-
-        private string Target(DbExpressionBinding target)
-        {
-            return Table(((DbScanExpression)target.Expression).Target) + " AS " + Quote(target.VariableName);
         }
 
         private static string Table(EntitySetBase set)
