@@ -34,8 +34,7 @@ namespace Dalmelix.Controllers
                 {
                     Id = ad.Id,
                     FullName = ad.full_name,
-                    UserName = ad.user_name,
-                    Password = ad.password
+                    UserName = ad.user_name
                 };
                 return Json(data, JsonRequestBehavior.AllowGet);
             }
@@ -64,8 +63,7 @@ namespace Dalmelix.Controllers
                 {
                     Id = ad.Id,
                     FullName = ad.full_name,
-                    UserName = ad.user_name,
-                    Password = ad.password
+                    UserName = ad.user_name
                 };
                 return Json(data, JsonRequestBehavior.AllowGet);
             }
@@ -122,8 +120,6 @@ namespace Dalmelix.Controllers
                 r1.r_address = d[i].r_address;
                 r1.r_ph_number = d[i].r_ph_number;
                 r1.r_user_name = d[i].r_user_name;
-                r1.r_password = d[i].r_password;
-                r1.r_re_password = d[i].r_re_password;
                 data.Add(r1);
             }
             return Json(data, JsonRequestBehavior.AllowGet);

@@ -34,9 +34,7 @@ namespace Dalmelix.Controllers
                     Name = c.name,
                     Address = c.address,
                     ph_number = c.ph_number,
-                    user_name = c.user_name,
-                    Password = c.password,
-                    Re_password = c.re_password
+                    user_name = c.user_name
 
                 };
                 return Json(data, JsonRequestBehavior.AllowGet);
@@ -68,9 +66,7 @@ namespace Dalmelix.Controllers
                     Name = c.name,
                     Address = c.address,
                     ph_number = c.ph_number,
-                    user_name = c.user_name,
-                    Password = c.password,
-                    Re_password = c.re_password
+                    user_name = c.user_name
 
                 };
                 return Json(data, JsonRequestBehavior.AllowGet);
@@ -132,8 +128,6 @@ namespace Dalmelix.Controllers
                 cd.ph_number = adminCurentData[i].ph_number;
                 cd.user_name = adminCurentData[i].user_name;
                 cd.address = adminCurentData[i].address;
-                cd.password = adminCurentData[i].password;
-                cd.re_password = adminCurentData[i].re_password;
                 visibaleData.Add(cd);
             }
             if (visibaleData != null)

@@ -39,8 +39,6 @@ namespace Dalmelix.Controllers
                         address = r.r_address,
                         ph_number = r.r_ph_number,
                         user_name = r.r_user_name,
-                        password = r.r_password,
-                        re_password = r.r_re_password,
                     };
 
                 return Json(Result, JsonRequestBehavior.AllowGet);
@@ -82,9 +80,7 @@ namespace Dalmelix.Controllers
                     name = r.r_name,
                     address = r.r_address,
                     ph_number = r.r_ph_number,
-                    user_name = r.r_user_name,
-                    password = r.r_password,
-                    re_password = r.r_re_password
+                    user_name = r.r_user_name
 
                 };
 

@@ -58,6 +58,11 @@ namespace Dalmelix.Tests
             return posts.EnumerateArray().Any(p => p.GetProperty("p_title").GetString() == title);
         }
 
+        static bool Echoes(JsonElement answer, string password)
+        {
+            return answer.ToString().Contains(password);
+        }
+
         [Fact]
         public async Task Welcome()
         {
@@ -82,7 +87,11 @@ namespace Dalmelix.Tests
         {
             var consumer = await NewConsumer();
             var retailer = await NewRetailer();
-            Assert.Equal("test_admin", (await Get("Admin/Adminlogin?user_name=test_admin&password=secret")).GetProperty("UserName").GetString());
+            var admin = await Get("Admin/Adminlogin?user_name=test_admin&password=secret");
+            Assert.Equal("test_admin", admin.GetProperty("UserName").GetString());
+            Assert.False(Echoes(admin, "secret"));
+            Assert.False(Echoes(await Get($"Consumer/Consumerlogin?user_name={consumer.User}&password=pw"), "pw"));
+            Assert.False(Echoes(await Get($"Retailer/retailerLogin?user_name={retailer.User}&password=pw"), "pw"));
             Assert.False((await Get("Admin/Adminlogin?user_name=test_admin&password=wrong")).GetProperty("Data").GetBoolean());
             Assert.False((await Get($"Consumer/Consumerlogin?user_name={consumer.User}&password=wrong")).GetProperty("Data").GetBoolean());
             Assert.False((await Get($"Retailer/retailerLogin?user_name={retailer.User}&password=wrong")).GetProperty("result").GetBoolean());
@@ -93,12 +102,12 @@ namespace Dalmelix.Tests
         {
             var consumer = await NewConsumer();
             var retailer = await NewRetailer();
-            var admin = await Get("Admin/ForgetPassword?user_name=reset_admin&password=" + Unique("p"));
-            var adminPassword = admin.GetProperty("Password").GetString();
+            var adminPassword = Unique("p");
+            Assert.False(Echoes(await Get($"Admin/ForgetPassword?user_name=reset_admin&password={adminPassword}"), adminPassword));
             Assert.Equal("reset_admin", (await Get($"Admin/Adminlogin?user_name=reset_admin&password={adminPassword}")).GetProperty("UserName").GetString());
-            Assert.Equal("new", (await Get($"Consumer/ForgetPassword?user_name={consumer.User}&password=new")).GetProperty("Password").GetString());
+            Assert.False(Echoes(await Get($"Consumer/ForgetPassword?user_name={consumer.User}&password=new"), "new"));
             Assert.Equal(consumer.Id, (await Get($"Consumer/Consumerlogin?user_name={consumer.User}&password=new")).GetProperty("Id").GetInt32());
-            Assert.Equal("new", (await Get($"Retailer/ForgetPassword?user_name={retailer.User}&password=new")).GetProperty("password").GetString());
+            Assert.False(Echoes(await Get($"Retailer/ForgetPassword?user_name={retailer.User}&password=new"), "new"));
             Assert.Equal(retailer.Id, (await Get($"Retailer/retailerLogin?user_name={retailer.User}&password=new")).GetProperty("retailerId").GetInt32());
             Assert.False((await Get($"Retailer/retailerLogin?user_name={retailer.User}&password=pw")).GetProperty("result").GetBoolean());
         }
@@ -129,7 +138,9 @@ namespace Dalmelix.Tests
             var consumer = await NewConsumer();
             var retailer = await NewRetailer();
             var shopId = await NewShop(retailer.Id, Unique("shop"));
-            Assert.Contains((await Get("Consumer/getConsumers")).EnumerateArray(), c => c.GetProperty("user_name").GetString() == consumer.User);
+            var consumers = await Get("Consumer/getConsumers");
+            Assert.Contains(consumers.EnumerateArray(), c => c.GetProperty("user_name").GetString() == consumer.User);
+            Assert.False(Echoes(consumers, "\"pw\""));
             Assert.True((await Get($"Consumer/addSubscription?consumerId={consumer.Id}&storeId={shopId}")).GetProperty("Data").GetBoolean());
             Assert.True((await Get($"Consumer/DeleteConsumer?consumer_id={consumer.Id}")).GetProperty("Data").GetBoolean());
             Assert.False((await Get($"Consumer/DeleteConsumer?consumer_id={consumer.Id}")).GetProperty("Data").GetBoolean());
@@ -145,7 +156,9 @@ namespace Dalmelix.Tests
             Assert.True(await AddPost("offer", shop, first.Id));
             Assert.True((await Get($"Retailer/addNote?subject=s&message=m&retailerId={first.Id}")).GetBoolean());
             Assert.Contains((await Get("Retailer/getAllRetailers")).EnumerateArray(), r => r.GetProperty("r_user_name").GetString() == first.User);
-            Assert.Contains((await Get("Admin/getAllRetaile")).EnumerateArray(), r => r.GetProperty("r_user_name").GetString() == second.User);
+            var retailers = await Get("Admin/getAllRetaile");
+            Assert.Contains(retailers.EnumerateArray(), r => r.GetProperty("r_user_name").GetString() == second.User);
+            Assert.False(Echoes(retailers, "\"pw\""));
             Assert.True((await Get($"Admin/DeleteRetailer?retailerId={first.Id}")).GetProperty("Data").GetBoolean());
             Assert.False((await Get($"Admin/DeleteRetailer?retailerId={first.Id}")).GetProperty("Data").GetBoolean());
             Assert.True((await Get($"Retailer/deleteRetailer?retailer_id={second.Id}")).GetProperty("result").GetBoolean());
