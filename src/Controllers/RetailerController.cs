@@ -363,6 +363,7 @@ namespace Dalmelix.Controllers
 
             foreach (var item in shoplist)
             {
+                ret = new RetailerList();
                 MyShop sh = new MyShop();
                 sh.Id = item.Id;
                 sh.s_name = item.s_name;
@@ -384,6 +385,7 @@ namespace Dalmelix.Controllers
 
             foreach (var item in allpost)
             {
+                ret = new RetailerList();
 
                 MyPost po = new MyPost();
                 po.Id = item.Id;
@@ -395,7 +397,7 @@ namespace Dalmelix.Controllers
                 po.p_date = item.p_date;
                 po.p_expore_date = item.p_expore_date;
                 po.s_name = item.s_name;
-                po.shop_id = item.shop_id.Value;
+                po.shop_id = item.shop_id.GetValueOrDefault();
                 po.p_image = item.image;
 
                 ret.myPost = po;
@@ -406,11 +408,12 @@ namespace Dalmelix.Controllers
             }
 
             {
-                var note = new MyNote();
                 for (int i = 0; i < notelist.Count; i++)
                 {
                     if (notelist[i].retailerId.Equals(retId))
                     {
+                        var note = new MyNote();
+                        ret = new RetailerList();
                         note.Id = notelist[i].Id;
                         note.subject = notelist[i].subject;
                         note.message = notelist[i].message;
@@ -426,6 +429,7 @@ namespace Dalmelix.Controllers
                 for (int i = 0; i < wholeretailerlist.Count; i++)
                 {
                     if (wholeretailerlist[i].Id != retId) continue;
+                    ret = new RetailerList();
                     retailersDetail.Id = wholeretailerlist[i].Id;
                     retailersDetail.name = wholeretailerlist[i].name;
                     retailersDetail.r_name = wholeretailerlist[i].r_name;
@@ -441,7 +445,7 @@ namespace Dalmelix.Controllers
    
             if (postlist2 != null)
             {
-                return Json(ret, JsonRequestBehavior.AllowGet);
+                return Json(retList, JsonRequestBehavior.AllowGet);
             }
             else
             {

@@ -170,13 +170,15 @@ namespace Dalmelix.Tests
         {
             foreach (var retailer in new[] { await NewRetailer(), await NewRetailer() })
             {
-                var shop = Unique("shop");
-                var shopId = await NewShop(retailer.Id, shop);
-                Assert.True(await AddPost("offer" + retailer.Id, shop, retailer.Id));
-                var details = await Get($"Retailer/getRetailerById?retailerId={retailer.Id}");
-                Assert.Equal(retailer.User, details.GetProperty("myRetailers").GetProperty("r_user_name").GetString());
-                Assert.Equal(shopId, details.GetProperty("myShops").GetProperty("Id").GetInt32());
-                Assert.Equal(shopId, details.GetProperty("myPost").GetProperty("shop_id").GetInt32());
+                var shops = new[] { Unique("shop"), Unique("shop") };
+                var shopIds = new[] { await NewShop(retailer.Id, shops[0]), await NewShop(retailer.Id, shops[1]) };
+                Assert.True(await AddPost("offer" + retailer.Id, shops[0], retailer.Id));
+                Assert.True(await AddPost("offer" + retailer.Id, shops[1], retailer.Id));
+                var details = (await Get($"Retailer/getRetailerById?retailerId={retailer.Id}")).EnumerateArray().ToList();
+                int[] Ids(string part, string id) => details.Select(d => d.GetProperty(part).GetProperty(id).GetInt32()).Where(i => i != 0).OrderBy(i => i).ToArray();
+                Assert.Equal(retailer.User, details.Single(d => d.GetProperty("myRetailers").GetProperty("Id").GetInt32() != 0).GetProperty("myRetailers").GetProperty("r_user_name").GetString());
+                Assert.Equal(shopIds, Ids("myShops", "Id"));
+                Assert.Equal(shopIds, Ids("myPost", "shop_id"));
             }
         }
 
@@ -270,7 +272,7 @@ namespace Dalmelix.Tests
             var retailer = await NewRetailer();
             Assert.True((await Get($"Retailer/addNote?subject=Hours&message=Open+late&retailerId={retailer.Id}")).GetBoolean());
             Assert.False((await Get("Retailer/addNote?subject=Hours&message=m&retailerId=-1")).GetBoolean());
-            var noteId = (await Get($"Retailer/getRetailerById?retailerId={retailer.Id}")).GetProperty("myNotes").GetProperty("Id").GetInt32();
+            var noteId = (await Get($"Retailer/getRetailerById?retailerId={retailer.Id}")).EnumerateArray().Max(d => d.GetProperty("myNotes").GetProperty("Id").GetInt32());
             var note = await Get($"Retailer/getNote?noteId={noteId}");
             Assert.Equal("Open late", note.GetProperty("message").GetString());
             Assert.Equal(retailer.Id, note.GetProperty("retailerId").GetInt32());
