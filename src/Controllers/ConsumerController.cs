@@ -205,7 +205,7 @@ namespace Dalmelix.Controllers
             int shopId = Convert.ToInt32(Request["shopId"]);
             subcription sub = new subcription();
             shop curntShop;
-            sub = se.subcriptions.Where(x => x.sub_consumer_id == consumerId).FirstOrDefault();
+            sub = se.subcriptions.Where(x => x.sub_consumer_id == consumerId && (shopId == 0 || x.shope_id == shopId)).FirstOrDefault();
             if (sub != null)
             {
                 curntShop = new shop();

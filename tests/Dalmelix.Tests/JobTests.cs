@@ -242,8 +242,12 @@ namespace Dalmelix.Tests
             Assert.True(await AddPost("sale", shop, retailer.Id));
             Assert.False((await Get($"Consumer/getSubscription?consumerId={consumer.Id}")).GetProperty("Data").GetBoolean());
             Assert.False((await Get($"Consumer/addSubscription?consumerId={consumer.Id}&storeId=-1")).GetProperty("Data").GetBoolean());
+            var otherShop = Unique("shop");
+            var otherShopId = await NewShop(retailer.Id, otherShop);
             Assert.True((await Get($"Consumer/addSubscription?consumerId={consumer.Id}&storeId={shopId}")).GetProperty("Data").GetBoolean());
+            Assert.True((await Get($"Consumer/addSubscription?consumerId={consumer.Id}&storeId={otherShopId}")).GetProperty("Data").GetBoolean());
             Assert.Equal(shop, (await Get($"Consumer/getSubscription?consumerId={consumer.Id}")).GetProperty("shop_name").GetString());
+            Assert.Equal(otherShop, (await Get($"Consumer/getSubscription?consumerId={consumer.Id}&shopId={otherShopId}")).GetProperty("shop_name").GetString());
             Assert.True(HasTitle(await Get($"Consumer/getOffers?consumerId={consumer.Id}"), "sale"));
             Assert.True(HasTitle(await Get($"Shops/getPosts?consumerId={consumer.Id}"), "sale"));
         }
