@@ -268,7 +268,7 @@ namespace Dalmelix.Controllers
                         currentPost.p_date = posts[j].p_date;
                         currentPost.p_expore_date = posts[j].p_expore_date;
                         currentPost.s_name = posts[j].s_name;
-                        currentPost.p_id = posts[j].p_id;
+                        currentPost.Id = posts[j].Id;
                         currentPost.shop_id = posts[j].shop_id.Value;
                         currentPost.p_image = posts[j].image;
                         currentPostList.Add(currentPost);

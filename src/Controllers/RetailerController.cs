@@ -467,6 +467,7 @@ namespace Dalmelix.Controllers
                 if (shoplist[i].p_retailer_id.Equals(retailerId))
                 {
                     MyPost sh = new MyPost();
+                    sh.Id = shoplist[i].Id;
                     sh.p_id = shoplist[i].p_id;
                     sh.p_title = shoplist[i].p_title;
                     sh.p_description = shoplist[i].p_description;
@@ -475,7 +476,7 @@ namespace Dalmelix.Controllers
                     sh.p_date = shoplist[i].p_date;
                     sh.p_expore_date = shoplist[i].p_expore_date;
                     sh.s_name = shoplist[i].s_name;
-
+                    sh.shop_id = shoplist[i].shop_id.GetValueOrDefault();
                     sh.p_image = shoplist[i].image;
 
                     shoplist2.Add(sh);

@@ -58,6 +58,11 @@ namespace Dalmelix.Tests
             return posts.EnumerateArray().Any(p => p.GetProperty("p_title").GetString() == title);
         }
 
+        static int PostId(JsonElement posts, string title)
+        {
+            return posts.EnumerateArray().First(p => p.GetProperty("p_title").GetString() == title).GetProperty("Id").GetInt32();
+        }
+
         static bool Echoes(JsonElement answer, string password)
         {
             return answer.ToString().Contains(password);
@@ -262,7 +267,9 @@ namespace Dalmelix.Tests
             Assert.True(await AddPost("one", shop, retailer.Id));
             Assert.True(await AddPost("two", shop, retailer.Id));
             await Get($"Consumer/addSubscription?consumerId={consumer.Id}&storeId={shopId}");
-            var postId = (await Get($"Shops/getPosts?consumerId={consumer.Id}")).EnumerateArray().First(p => p.GetProperty("p_title").GetString() == "one").GetProperty("Id").GetInt32();
+            var postId = PostId((await Get($"Retailer/GetPostByRetailerId?retailerId={retailer.Id}")).GetProperty("post"), "one");
+            Assert.Equal(postId, PostId(await Get($"Shops/getPosts?consumerId={consumer.Id}"), "one"));
+            Assert.Equal(postId, PostId(await Get($"Consumer/getOffers?consumerId={consumer.Id}"), "one"));
             Assert.Equal("True", (await Get($"Retailer/DeletePost?p_id={postId}")).GetProperty("data").GetString());
             Assert.Equal("NOT FOUND", (await Get($"Retailer/DeletePost?p_id={postId}")).GetProperty("data").GetString());
             Assert.False(HasTitle(await Get($"Shops/getPosts?consumerId={consumer.Id}"), "one"));
