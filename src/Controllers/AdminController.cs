@@ -140,7 +140,7 @@ namespace Dalmelix.Controllers
             }
             for (int i = 0; i < store_names.Count; i++) {
                 int count = 0;
-                string shop_name = "";
+                string shop_name = store_names[i];
                 for (int j = 0; j < postList.Count; j++) {
                     Console.WriteLine();
                     if (postList[j].s_name.Equals(store_names[i])) {

@@ -218,7 +218,7 @@ namespace Dalmelix.Controllers
             for (int j = 0; j < st.Count; j++)
             {
                 int count = 0;
-                string shopName = "";
+                string shopName = st[j];
 
                 for (int k = 0; k < p.Count; k++)
                 {
@@ -268,7 +268,7 @@ namespace Dalmelix.Controllers
             for (int j = 0; j < st.Count; j++)
             {
                 int count = 0;
-                string shopName = "";
+                string shopName = st[j];
 
                 for (int k = 0; k < p.Count; k++)
                 {
