@@ -159,5 +159,10 @@ namespace Dalmelix.Controllers
             return Json(data, JsonRequestBehavior.AllowGet);
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) { se.Dispose(); }
+            base.Dispose(disposing);
+        }
     }
 }

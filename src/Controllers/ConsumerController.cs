@@ -291,6 +291,11 @@ namespace Dalmelix.Controllers
             }
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) { se.Dispose(); }
+            base.Dispose(disposing);
+        }
 
     }
 }

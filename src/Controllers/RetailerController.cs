@@ -602,6 +602,12 @@ namespace Dalmelix.Controllers
             }
 
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) { se.Dispose(); }
+            base.Dispose(disposing);
+        }
     }
 
     public class shoplist

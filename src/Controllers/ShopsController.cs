@@ -217,6 +217,12 @@ namespace Dalmelix.Controllers
              return Json(postlist2, JsonRequestBehavior.AllowGet);
 
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) { se.Dispose(); }
+            base.Dispose(disposing);
+        }
        
     }
 
