@@ -108,18 +108,18 @@ namespace Dalmelix.Controllers
         public ActionResult getAllRetaile()
         {
             
-            List<retailer> d = new List<retailer>();
+            List<retailer> retailerList = new List<retailer>();
             List<retailer> data = new List<retailer>();
-            d = se.retailers.ToList();
-            for (int i = 0; i < d.Count(); i++)
+            retailerList = se.retailers.ToList();
+            for (int i = 0; i < retailerList.Count(); i++)
             {
                 retailer r1 = new retailer();
-                r1.Id = d[i].Id;
-                r1.name = d[i].name;
-                r1.r_name = d[i].r_name;
-                r1.r_address = d[i].r_address;
-                r1.r_ph_number = d[i].r_ph_number;
-                r1.r_user_name = d[i].r_user_name;
+                r1.Id = retailerList[i].Id;
+                r1.name = retailerList[i].name;
+                r1.r_name = retailerList[i].r_name;
+                r1.r_address = retailerList[i].r_address;
+                r1.r_ph_number = retailerList[i].r_ph_number;
+                r1.r_user_name = retailerList[i].r_user_name;
                 data.Add(r1);
             }
             return Json(data, JsonRequestBehavior.AllowGet);
@@ -130,22 +130,22 @@ namespace Dalmelix.Controllers
             
             List<post> postList = se.posts.ToList();
             List<shop> shopList = se.shops.ToList();
-            List<string> store_names = new List<string>();
+            List<string> shop_names = new List<string>();
             shoplist s = new shoplist();
             List<shoplist> data = new List<shoplist>();
             List<string> shopname = new List<string>();
 
             for (int i = 0; i < shopList.Count; i++) {
-                store_names.Add(shopList[i].s_name);
+                shop_names.Add(shopList[i].s_name);
             }
-            for (int i = 0; i < store_names.Count; i++) {
+            for (int i = 0; i < shop_names.Count; i++) {
                 int count = 0;
-                string shop_name = store_names[i];
+                string shop_name = shop_names[i];
                 for (int j = 0; j < postList.Count; j++) {
                     Console.WriteLine();
-                    if (postList[j].s_name.Equals(store_names[i])) {
+                    if (postList[j].s_name.Equals(shop_names[i])) {
                         count++;
-                        shop_name = store_names[i];
+                        shop_name = shop_names[i];
                     }
                 }
 

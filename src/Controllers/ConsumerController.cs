@@ -118,21 +118,21 @@ namespace Dalmelix.Controllers
         public ActionResult getConsumers()
         {
             
-            List<consumer> adminCurentData = se.consumers.ToList();
-            List<consumer> visibaleData = new List<consumer>();
-            for (int i = 0; i < adminCurentData.Count; i++)
+            List<consumer> consumerList = se.consumers.ToList();
+            List<consumer> visibleData = new List<consumer>();
+            for (int i = 0; i < consumerList.Count; i++)
             {
                 consumer cd = new consumer();
-                cd.Id = adminCurentData[i].Id;
-                cd.name = adminCurentData[i].name;
-                cd.ph_number = adminCurentData[i].ph_number;
-                cd.user_name = adminCurentData[i].user_name;
-                cd.address = adminCurentData[i].address;
-                visibaleData.Add(cd);
+                cd.Id = consumerList[i].Id;
+                cd.name = consumerList[i].name;
+                cd.ph_number = consumerList[i].ph_number;
+                cd.user_name = consumerList[i].user_name;
+                cd.address = consumerList[i].address;
+                visibleData.Add(cd);
             }
-            if (visibaleData != null)
+            if (visibleData != null)
             {
-                return Json(visibaleData.ToList(), JsonRequestBehavior.AllowGet);
+                return Json(visibleData.ToList(), JsonRequestBehavior.AllowGet);
             }
             else
             {
@@ -204,18 +204,18 @@ namespace Dalmelix.Controllers
             int consumerId = Convert.ToInt32(Request["consumerId"]);
             int shopId = Convert.ToInt32(Request["shopId"]);
             subcription sub = new subcription();
-            shop curntShop;
+            shop currentShop;
             sub = se.subcriptions.Where(x => x.sub_consumer_id == consumerId && (shopId == 0 || x.shope_id == shopId)).FirstOrDefault();
             if (sub != null)
             {
-                curntShop = new shop();
-                curntShop = se.shops.Where(x => x.Id == sub.shope_id).FirstOrDefault();
-                if (curntShop != null)
+                currentShop = new shop();
+                currentShop = se.shops.Where(x => x.Id == sub.shope_id).FirstOrDefault();
+                if (currentShop != null)
                 {
                     var result = new
                     {
-                        shop_name = curntShop.s_name,
-                        shop_date = curntShop.s_date
+                        shop_name = currentShop.s_name,
+                        shop_date = currentShop.s_date
                     };
                     return Json(result, JsonRequestBehavior.AllowGet);
                 }

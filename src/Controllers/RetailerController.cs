@@ -106,7 +106,7 @@ namespace Dalmelix.Controllers
             var user_name = Request["user_name"];
             var password = Request["password"];
             var re_password = Request["re_password"];
-            bool result = (password == re_password);
+            bool passwordsMatch = password == re_password;
 
             retailer r = new retailer();
             r.r_name = name;
@@ -120,7 +120,7 @@ namespace Dalmelix.Controllers
 
             if (r != null)
             {
-                if (result && (r2 == null))
+                if (passwordsMatch && (r2 == null))
                 {
                     se.retailers.Add(r);
                     se.SaveChanges();
@@ -240,8 +240,8 @@ namespace Dalmelix.Controllers
 
         public ActionResult getRetailers_byId()
         {
-            var retailerId = new retailer();
-            retailerId.Id = Convert.ToInt32(Request["retailer_id"]);
+            var retailer = new retailer();
+            retailer.Id = Convert.ToInt32(Request["retailer_id"]);
 
             var p = se.posts.ToList();
             var s = se.shops.ToList();
@@ -257,7 +257,7 @@ namespace Dalmelix.Controllers
 
             for (int i = 0; i < s.Count; i++)
             {
-                int id = retailerId.Id;
+                int id = retailer.Id;
                 if (id.Equals(s[i].s_retailerId))
                 {
                     st.Add(s[i].s_name);
@@ -273,7 +273,7 @@ namespace Dalmelix.Controllers
                 for (int k = 0; k < p.Count; k++)
                 {
                     Console.WriteLine();
-                    if (retailerId.Id.Equals(p[k].p_retailer_id) && p[k].s_name.Equals(st[j]))
+                    if (retailer.Id.Equals(p[k].p_retailer_id) && p[k].s_name.Equals(st[j]))
                     {
                         count++;
                         shopName = st[j];
@@ -458,37 +458,37 @@ namespace Dalmelix.Controllers
         {
             int retailerId = Convert.ToInt32(Request["retailerId"]);
 
-            List<post> shoplist = new List<post>();
-            List<MyPost> shoplist2 = new List<MyPost>();
-            shoplist = se.posts.ToList();
+            List<post> postlist = new List<post>();
+            List<MyPost> postlist2 = new List<MyPost>();
+            postlist = se.posts.ToList();
 
-            for (int i = 0; i < shoplist.Count; i++)
+            for (int i = 0; i < postlist.Count; i++)
             {
-                if (shoplist[i].p_retailer_id.Equals(retailerId))
+                if (postlist[i].p_retailer_id.Equals(retailerId))
                 {
-                    MyPost sh = new MyPost();
-                    sh.Id = shoplist[i].Id;
-                    sh.p_id = shoplist[i].p_id;
-                    sh.p_title = shoplist[i].p_title;
-                    sh.p_description = shoplist[i].p_description;
-                    sh.p_store_id = shoplist[i].p_store_id;
-                    sh.p_retailer_id = shoplist[i].p_retailer_id;
-                    sh.p_date = shoplist[i].p_date;
-                    sh.p_expore_date = shoplist[i].p_expore_date;
-                    sh.s_name = shoplist[i].s_name;
-                    sh.shop_id = shoplist[i].shop_id.GetValueOrDefault();
-                    sh.p_image = shoplist[i].image;
+                    MyPost po = new MyPost();
+                    po.Id = postlist[i].Id;
+                    po.p_id = postlist[i].p_id;
+                    po.p_title = postlist[i].p_title;
+                    po.p_description = postlist[i].p_description;
+                    po.p_store_id = postlist[i].p_store_id;
+                    po.p_retailer_id = postlist[i].p_retailer_id;
+                    po.p_date = postlist[i].p_date;
+                    po.p_expore_date = postlist[i].p_expore_date;
+                    po.s_name = postlist[i].s_name;
+                    po.shop_id = postlist[i].shop_id.GetValueOrDefault();
+                    po.p_image = postlist[i].image;
 
-                    shoplist2.Add(sh);
+                    postlist2.Add(po);
 
                 }
             }
 
-            if (shoplist2 != null && shoplist2.Count != 0)
+            if (postlist2 != null && postlist2.Count != 0)
             {
                 var Result = new
                 {
-                    post = shoplist2.ToList(),
+                    post = postlist2.ToList(),
                 };
 
                 return Json(Result, JsonRequestBehavior.AllowGet);
@@ -516,9 +516,9 @@ namespace Dalmelix.Controllers
 
             se.posts.RemoveRange(se.posts.Where(c => c.p_retailer_id == retailerId));
 
-            int aa = se.SaveChanges();
+            int changes = se.SaveChanges();
 
-            if (aa != 0)
+            if (changes != 0)
             {
                 var result = new { data = "True" };
                 return Json(result, JsonRequestBehavior.AllowGet);
@@ -542,9 +542,9 @@ namespace Dalmelix.Controllers
                 se.posts.Remove(postobj);
             }
 
-            int aa = se.SaveChanges();
+            int changes = se.SaveChanges();
 
-            if (aa != 0)
+            if (changes != 0)
             {
                 var result = new { data = "True" };
                 return Json(result, JsonRequestBehavior.AllowGet);

@@ -58,17 +58,17 @@ namespace Dalmelix.Controllers
 
             IQueryable<shop> shoplist = new List<shop>().AsQueryable();
             shoplist = se.shops.Where(x => true);
-            List<MyShop> SLIST = new List<MyShop>();
-            double f, ff;
+            List<MyShop> nearShops = new List<MyShop>();
+            double latDiff, lonDiff;
             foreach (shop item1 in shoplist)
             {
-                f = Convert.ToDouble(item1.s_latitude) - latitude;
-                ff = Convert.ToDouble(item1.s_longitude) - longitude;
+                latDiff = Convert.ToDouble(item1.s_latitude) - latitude;
+                lonDiff = Convert.ToDouble(item1.s_longitude) - longitude;
 
-                if (f < 0) { f = f * -1; }
-                if (ff < 0) { ff = ff * -1; }
+                if (latDiff < 0) { latDiff = latDiff * -1; }
+                if (lonDiff < 0) { lonDiff = lonDiff * -1; }
 
-                if (f < 0.12 && ff < 0.12)
+                if (latDiff < 0.12 && lonDiff < 0.12)
                 {
                     MyShop sh = new MyShop();
                     sh.Id = item1.Id;
@@ -81,13 +81,13 @@ namespace Dalmelix.Controllers
                     sh.s_latitude = item1.s_latitude;
                     sh.s_longitude = item1.s_longitude;
 
-                    SLIST.Add(sh);
+                    nearShops.Add(sh);
                 }
             }
 
-            if (SLIST != null && SLIST.Count != 0)
+            if (nearShops != null && nearShops.Count != 0)
             {
-                return Json(SLIST, JsonRequestBehavior.AllowGet);
+                return Json(nearShops, JsonRequestBehavior.AllowGet);
             }
             else
             {
@@ -116,13 +116,13 @@ namespace Dalmelix.Controllers
                 po.image = Request["image"];
             }
 
-            post ppp = null;
-            ppp = se.posts.Add(po);
+            post added = null;
+            added = se.posts.Add(po);
             store s = se.stores.Find(po.p_store_id);
             retailer r = se.retailers.Find(po.p_retailer_id);
             shop shp = se.shops.Where(x => x.s_name.Equals(po.s_name)).FirstOrDefault();
 
-            if (ppp != null && r != null && s != null  && shp != null)
+            if (added != null && r != null && s != null  && shp != null)
             {
                 po.shop_id = shp.Id;
                 se.SaveChanges();
@@ -193,8 +193,8 @@ namespace Dalmelix.Controllers
             List<post> postlist2 = new List<post>();
             for (int i = 0; i < list.Count; i++)
             {
-                var tttt = list[i];
-                var postlist = se.posts.Where(x => x.shop_id == tttt);
+                var shopId = list[i];
+                var postlist = se.posts.Where(x => x.shop_id == shopId);
                 foreach (post item in postlist)
                 {
                     post pst = new post();
