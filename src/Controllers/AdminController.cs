@@ -108,9 +108,8 @@ namespace Dalmelix.Controllers
         public ActionResult getAllRetaile()
         {
             
-            List<retailer> retailerList = new List<retailer>();
             List<retailer> data = new List<retailer>();
-            retailerList = se.retailers.ToList();
+            List<retailer> retailerList = se.retailers.ToList();
             for (int i = 0; i < retailerList.Count(); i++)
             {
                 retailer r1 = new retailer();
@@ -131,9 +130,7 @@ namespace Dalmelix.Controllers
             List<post> postList = se.posts.ToList();
             List<shop> shopList = se.shops.ToList();
             List<string> shop_names = new List<string>();
-            shoplist s = new shoplist();
             List<shoplist> data = new List<shoplist>();
-            List<string> shopname = new List<string>();
 
             for (int i = 0; i < shopList.Count; i++) {
                 shop_names.Add(shopList[i].s_name);

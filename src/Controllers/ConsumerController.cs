@@ -91,7 +91,7 @@ namespace Dalmelix.Controllers
             string user_name = Request["user_name"];
             string password = Request["password"];
             string re_password = Request["re_password"];
-            bool passwordsMatch = password == re_password ? true : false;
+            bool passwordsMatch = password == re_password;
 
             consumer c = new consumer();
             c.name = name;
@@ -203,12 +203,10 @@ namespace Dalmelix.Controllers
 
             int consumerId = Convert.ToInt32(Request["consumerId"]);
             int shopId = Convert.ToInt32(Request["shopId"]);
-            subcription sub = new subcription();
             shop currentShop;
-            sub = se.subcriptions.Where(x => x.sub_consumer_id == consumerId && (shopId == 0 || x.shope_id == shopId)).FirstOrDefault();
+            subcription sub = se.subcriptions.Where(x => x.sub_consumer_id == consumerId && (shopId == 0 || x.shope_id == shopId)).FirstOrDefault();
             if (sub != null)
             {
-                currentShop = new shop();
                 currentShop = se.shops.Where(x => x.Id == sub.shope_id).FirstOrDefault();
                 if (currentShop != null)
                 {
@@ -242,11 +240,8 @@ namespace Dalmelix.Controllers
         {
             
             int consumerId = Convert.ToInt32(Request["consumerId"]);
-            subcription sub = new subcription();
-            List<subcription> subscriptions = new List<subcription>();
-            subscriptions = se.subcriptions.ToList();
-            List<post> posts = new List<post>();
-            posts = se.posts.ToList();
+            List<subcription> subscriptions = se.subcriptions.ToList();
+            List<post> posts = se.posts.ToList();
             List<int> shop_idList = new List<int>();
             for (int i = 0; i < subscriptions.Count; i++) {
                 int? id = subscriptions[i].sub_consumer_id;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using System.Collections;
 using System.Data.Entity.Migrations;
 
 namespace Dalmelix.Controllers
@@ -162,8 +161,7 @@ namespace Dalmelix.Controllers
 
         public ActionResult getAllRetailers()
         {
-            List<retailer> rt = new List<retailer>();
-            rt = se.retailers.ToList();
+            List<retailer> rt = se.retailers.ToList();
 
             List<MyRetailer> retlist = new List<MyRetailer>();
 
@@ -203,9 +201,7 @@ namespace Dalmelix.Controllers
 
 
             List<string> st = new List<string>();
-            shoplist sh = new shoplist();
             List<shoplist> shoplist = new List<shoplist>();
-            List<string> temp = new List<string>();
 
 
 
@@ -248,10 +244,7 @@ namespace Dalmelix.Controllers
 
 
             List<string> st = new List<string>();
-            Hashtable ht = new Hashtable();
-            shoplist sh = new shoplist();
             List<shoplist> shoplist = new List<shoplist>();
-            List<string> temp = new List<string>();
 
 
 
@@ -292,9 +285,8 @@ namespace Dalmelix.Controllers
         {
             int retailerId = Convert.ToInt32(Request["retailerId"]);
 
-            List<shop> shoplist = new List<shop>();
             List<MyShop> shoplist2 = new List<MyShop>();
-            shoplist = se.shops.ToList();
+            List<shop> shoplist = se.shops.ToList();
 
             for (int i = 0; i < shoplist.Count; i++)
             {
@@ -344,22 +336,13 @@ namespace Dalmelix.Controllers
 
             IQueryable<post> allpost = se.posts.Where(x => x.p_retailer_id == retId);
 
-            IQueryable<note> allnote = se.notes.Where(x => x.retailerId.Equals(retId));
+            List<retailer> wholeretailerlist = se.retailers.ToList();
+            List<note> notelist = se.notes.ToList();
 
-            List<note> notelist = new List<note>();
-            List<retailer> wholeretailerlist = new List<retailer>();
-            wholeretailerlist = se.retailers.ToList();
-            notelist = se.notes.ToList();
-
-            List<MyShop> shoplist2 = new List<MyShop>();
             List<MyPost> postlist2 = new List<MyPost>();
 
-            List<retailer> retailerlist = new List<retailer>();
-
-            var retailer = se.retailers.Where(x => x.Id == retId).FirstOrDefault();
-
             List<RetailerList> retList = new List<RetailerList>();
-            RetailerList ret = new RetailerList();
+            RetailerList ret;
 
             foreach (var item in shoplist)
             {
@@ -378,8 +361,6 @@ namespace Dalmelix.Controllers
                 ret.myShops = sh;
                
                 retList.Add(ret);
-
-                shoplist2.Add(sh);
 
             }
 
@@ -458,9 +439,8 @@ namespace Dalmelix.Controllers
         {
             int retailerId = Convert.ToInt32(Request["retailerId"]);
 
-            List<post> postlist = new List<post>();
             List<MyPost> postlist2 = new List<MyPost>();
-            postlist = se.posts.ToList();
+            List<post> postlist = se.posts.ToList();
 
             for (int i = 0; i < postlist.Count; i++)
             {
@@ -510,9 +490,6 @@ namespace Dalmelix.Controllers
 
 
             int retailerId = Convert.ToInt32(Request["retailerId"]);
-
-            List<post> postlist = new List<post>();
-            var bb = se.posts.ToList();
 
             se.posts.RemoveRange(se.posts.Where(c => c.p_retailer_id == retailerId));
 

@@ -56,8 +56,7 @@ namespace Dalmelix.Controllers
             float latitude = (float)Convert.ToDouble(Request["latitude"]);
             float longitude = (float)Convert.ToDouble(Request["longitude"]);
 
-            IQueryable<shop> shoplist = new List<shop>().AsQueryable();
-            shoplist = se.shops.Where(x => true);
+            IQueryable<shop> shoplist = se.shops;
             List<MyShop> nearShops = new List<MyShop>();
             double latDiff, lonDiff;
             foreach (shop item1 in shoplist)
@@ -116,8 +115,7 @@ namespace Dalmelix.Controllers
                 po.image = Request["image"];
             }
 
-            post added = null;
-            added = se.posts.Add(po);
+            post added = se.posts.Add(po);
             store s = se.stores.Find(po.p_store_id);
             retailer r = se.retailers.Find(po.p_retailer_id);
             shop shp = se.shops.Where(x => x.s_name.Equals(po.s_name)).FirstOrDefault();
@@ -145,10 +143,9 @@ namespace Dalmelix.Controllers
 
         public ActionResult getShops()
         {
-            List<shop> shoplist = new List<shop>();
             List<MyShop> shoplist1 = new List<MyShop>();
 
-            shoplist = se.shops.ToList();
+            List<shop> shoplist = se.shops.ToList();
             
             for(int i=0;i<shoplist.Count;i++)
             {
